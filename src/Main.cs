@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using com.beltelor.TLPGame;
+using com.beltelor.LORVARELGame;
 
 /// <summary>
 /// Drives the screen flow start, car, level, game. The screens are built once in InitGUI and reused
@@ -142,7 +142,7 @@ public class Main : MonoBehaviour
 				}
 				
 				
-				TLPGame.instance.ads.onSuccess (ads => ads.showInterstitial ());
+				LORVARELGame.instance.ads.onSuccess (ads => ads.showInterstitial ());
 
 		}
 
@@ -156,7 +156,7 @@ public class Main : MonoBehaviour
 
 		void OnGUI ()
 		{			
-				TLPGame.OnGUI ();
+				LORVARELGame.OnGUI ();
 				sm.OnGUI ();
 		}
 
