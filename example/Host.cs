@@ -61,7 +61,7 @@ public static class Host {
     Engine.Frame();
   }
 
-  static IEnumerable<dfControl> Visible() {
+  public static IEnumerable<dfControl> Visible() {
     return Engine.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<dfControl>()).Where(c => c.IsVisible);
   }
 }
