@@ -447,6 +447,8 @@ namespace UnityEngine {
       foreach (MonoBehaviour b in all) Send(b, "FixedUpdate");
       Triggers();
       foreach (Coroutine c in coroutines.ToArray()) {
+        // Like Unity, destroying the owner stops its coroutines.
+        if (c.owner == null) c.done = true;
         if (c.done || !c.owner.gameObject.activeInHierarchy) continue;
         try {
           c.Step();
