@@ -40,7 +40,7 @@ namespace Views {
       if (backButton != null) {
         // The Back button and the Escape key (through ScreenManager) both come here, so an open
         // dialog is handled before the screen's own back action.
-        backButton.Click += (dfControl, args) => ExecuteBackClick();
+        backButton.Click += (control, args) => ExecuteBackClick();
       }
     }
 
@@ -140,11 +140,8 @@ namespace Views {
       no.Text = noText;
       var background = modal.Find<dfPanel>("Background");
 
-      yes.Text = yesText;
-      no.Text = noText;
-
       if (onYes != null) {
-        yes.Click += (dfControl, args) => {
+        yes.Click += (control, args) => {
           dialogActive = false;
           Object.Destroy(modal.gameObject);
           onYes();
@@ -158,9 +155,9 @@ namespace Views {
         Object.Destroy(modal.gameObject);
         if (onNo != null) onNo();
       };
-      if (!cantCancel) no.Click += (dfControl, args) => dialogNo();
+      if (!cantCancel) no.Click += (control, args) => dialogNo();
 
-      if (!cantCancel) background.Click += (dfControl, args) => dialogNo();
+      if (!cantCancel) background.Click += (control, args) => dialogNo();
 
       dialogActive = true;
     }
