@@ -31,7 +31,7 @@ namespace Views {
     protected BaseScreen(string containerName) {
       this.containerName = containerName;
       root = Main.root;
-      _container = ((GameObject) Object.Instantiate(Resources.Load<GameObject>("Views/" + containerName))).GetComponent<dfPanel>();
+      _container = Object.Instantiate(Resources.Load<GameObject>("Views/" + containerName)).GetComponent<dfPanel>();
       _container.name = containerName;
       root.AddControl(container);
       PositionContainer();
@@ -127,7 +127,7 @@ namespace Views {
       if (dialogActive) return;
       this.cantCancel = cantCancel;
 
-      dfPanel modal = (dfPanel) Object.Instantiate(Resources.Load<dfPanel>("Views/Dialog"));
+      dfPanel modal = Object.Instantiate(Resources.Load<dfPanel>("Views/Dialog"));
       modal.zindex = 1000;
       root.AddControl(modal);
       modal.RelativePosition = Vector2.zero;

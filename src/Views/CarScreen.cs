@@ -75,7 +75,7 @@ namespace Views {
     }
 
     private void LoadCar(int id) {
-      car = (GameObject) Object.Instantiate(Main.cars[id]);
+      car = Object.Instantiate(Main.cars[id]);
       car.transform.parent = barn.transform;
       car.transform.position = carTransform.position;
       // Scripts and physics are switched off so the display car stays at the barn position and

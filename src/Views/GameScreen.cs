@@ -78,11 +78,11 @@ namespace Views {
       // An empty level slot leaves the screen showing with no level, car or camera.
       if (levelPrefab == null) return this;
 
-      levelGO = (GameObject) Object.Instantiate(levelPrefab);
+      levelGO = Object.Instantiate(levelPrefab);
       levelGO.SetActive(true);
       Helpers.RebuildLofts(levelGO);
 
-      carGO = (GameObject) Object.Instantiate(Main.cars[car]);
+      carGO = Object.Instantiate(Main.cars[car]);
 
       Transform start = Helpers.FindSafe(levelGO.transform, "Start");
 
