@@ -137,9 +137,9 @@ namespace Views {
 
     void FinishCollided() {
       foreach (var particle in particles) {
-        // Single burst on laps 1 and 2; from lap 3 on they loop and keep playing after the race
-        // ends.
-        particle.loop = currentLap >= 3;
+        // Single burst on the earlier laps; on the last lap they loop and keep playing after the
+        // race ends.
+        particle.loop = currentLap >= totalLaps;
         particle.Play();
       }
     }
@@ -147,7 +147,7 @@ namespace Views {
     void CoinCollected() {
       coins++;
       UpdateCoinLabel();
-      Sounds.PlaySound("coins/c");
+      Sounds.PlaySound(Sounds.AUDIO_COIN);
     }
 
     private void UpdateCoinLabel() {
