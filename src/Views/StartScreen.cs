@@ -16,7 +16,7 @@ namespace Views
 
         bool cameraMoveStarted;
         private dfControl fade;
-        private Rect bRect;
+        private Rect giftizButtonRect;
 
         public StartScreen() : base("StartScreen")
         {
@@ -47,7 +47,7 @@ namespace Views
 
             // A square 20% of the screen height, inset 2%; e.g. at 1080 px high, 216 px wide at
             // (21.6, 21.6). It is computed once, so later size changes don't move it.
-            bRect = new Rect(Screen.height * 0.02f, Screen.height * 0.02f, Screen.height * 0.2f, Screen.height * 0.2f);
+            giftizButtonRect = new Rect(Screen.height * 0.02f, Screen.height * 0.02f, Screen.height * 0.2f, Screen.height * 0.2f);
         }
 
         private IEnumerator CameraMove()
@@ -81,9 +81,9 @@ namespace Views
         {
             base.OnGUI();
             
-            GUI.DrawTexture(bRect, GetGiftizButtonTexture());
+            GUI.DrawTexture(giftizButtonRect, GetGiftizButtonTexture());
             
-            if (GUI.Button(bRect, string.Empty, GUIStyle.none))
+            if (GUI.Button(giftizButtonRect, string.Empty, GUIStyle.none))
             {
                 GiftizBinding.buttonClicked();
             }
